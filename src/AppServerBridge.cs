@@ -142,22 +142,22 @@ namespace Kactus.Bridge
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] _Data;
-
-            // A DBNull input becomes { "" }. Any other non-array value makes the cast throw
-            // InvalidCastException, which is reported through the generic handler.
-            if (!(Data is System.DBNull))
-            {
-                _Data = (object[])Data;
-            }
-            else
-            {
-                _Data = new object[1];
-                _Data[0] = "";
-            }
+            object[] _Data = null;
 
             try
             {
+                // A DBNull input becomes { "" }. Any other non-array value makes the cast throw
+                // InvalidCastException, which is reported through the generic handler.
+                if (!(Data is System.DBNull))
+                {
+                    _Data = (object[])Data;
+                }
+                else
+                {
+                    _Data = new object[1];
+                    _Data[0] = "";
+                }
+
                 return com.AS_DataRequest(ProviderName, _Data);
             }
             catch (FaultException ex)
