@@ -47,6 +47,12 @@ namespace Kactus.Bridge.Tests
             return bridge.ProgramLogin(new object[] { user }, out data, out error);
         }
 
+        private void SignIn()
+        {
+            string error;
+            Login("ana", out error);
+        }
+
         private object[] Records(string commandText, ref object parameters, out int recsOut)
         {
             return (object[])bridge.AS_GetRecords("Empleados", -1, out recsOut, 0, commandText, ref parameters, ref ownerData);
@@ -72,9 +78,8 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void ReadRecords()
         {
-            string error;
             int recsOut;
-            Login("ana", out error);
+            SignIn();
 
             object parameters = DBNull.Value;
             Assert.Equal(new object[] { "Empleados", "", new object[] { "" } }, Records(null, ref parameters, out recsOut));
@@ -93,9 +98,8 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void ApplyUpdates()
         {
-            string error;
             int errorCount = -1;
-            Login("ana", out error);
+            SignIn();
 
             Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("Empleados", new object[] { 1 }, 0, out errorCount, ref ownerData));
             Assert.Equal(0, errorCount);
@@ -104,8 +108,7 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void ProviderRequests()
         {
-            string error;
-            Login("ana", out error);
+            SignIn();
 
             Assert.Equal(new object[] { "" }, bridge.AS_DataRequest("Empleados", DBNull.Value));
             Assert.Equal(new object[] { 2 }, bridge.AS_DataRequest("Empleados", new object[] { 2 }));
@@ -122,9 +125,8 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void GenericCall()
         {
-            string error;
             object output;
-            Login("ana", out error);
+            SignIn();
 
             Assert.Equal(2, bridge.Generic(new object[] { "a", 1 }, out output));
             Assert.Equal(new object[] { "a", 1 }, output);
@@ -135,8 +137,7 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void ServerDate()
         {
-            string error;
-            Login("ana", out error);
+            SignIn();
 
             DateTime before = DateTime.Now;
             DateTime date = bridge.BuscarFechaServidor();
@@ -146,8 +147,7 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void ProgramExitsAndCompany()
         {
-            string error;
-            Login("ana", out error);
+            SignIn();
 
             bridge.ActualizarSalidas("NM001");
             bridge.AsignaEmpresa(new object[] { "01" });
@@ -156,9 +156,8 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void ProgramPaths()
         {
-            string error;
             object output;
-            Login("ana", out error);
+            SignIn();
 
             bridge.BuscarPathProgramaArreglo(new object[] { "NM001", "NM002" }, "", "U", "ana", out output);
             Assert.Equal(new object[] { "NM001", "NM002" }, output);
@@ -168,8 +167,7 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void GenerateRMT()
         {
-            string error;
-            Login("ana", out error);
+            SignIn();
 
             Assert.Equal(3, bridge.GenerarRMT(new object[] { 1, 2, 3 }));
         }
@@ -224,9 +222,8 @@ namespace Kactus.Bridge.Tests
         [Fact]
         public void Release()
         {
-            string error;
             object output;
-            Login("ana", out error);
+            SignIn();
 
             bridge.Dispose();
             Assert.Throws<COMException>(() => bridge.Generic(new object[] { 1 }, out output));

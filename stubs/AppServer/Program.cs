@@ -111,13 +111,14 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Console.WriteLine("ProgramLogin [{0}] {1}", g_user ?? "-", Show(pDataIN));
+            string user = pDataIN == null || pDataIN.Length == 0 ? "" : Convert.ToString(pDataIN[0]);
             pDataOUT = null;
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
+            if (string.IsNullOrEmpty(user))
             {
                 pStError = "Usuario vacío: no se puede iniciar sesión";
                 return 1;
             }
-            g_user = Convert.ToString(pDataIN[0]);
+            g_user = user;
             pDataOUT = pDataIN;
             pStError = "";
             return 0;
