@@ -104,9 +104,9 @@ namespace Kactus.Bridge
             {
                 obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
 
-                // The caller's Params is overwritten with an empty string after a successful call,
-                // so values the server returns through _Params never reach COM.
-                Params = "";
+                // The caller's Params receives _Params after a successful call, so values the
+                // server returns through it reach COM.
+                Params = _Params;
 
                 return obj;
             }
@@ -120,7 +120,7 @@ namespace Kactus.Bridge
 
                 obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
 
-                Params = "";
+                Params = _Params;
 
                 return obj;
             }
@@ -130,7 +130,7 @@ namespace Kactus.Bridge
 
                 obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
 
-                Params = "";
+                Params = _Params;
 
                 return obj;
             }
@@ -562,18 +562,18 @@ namespace Kactus.Bridge
         #endregion
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver arguments and replays the last login
-        /// input. ProgramLogin returning 1 is treated as failure and surfaces its error text as a
-        /// COMException. If Set_Appserver or ProgramLogin was never called, the stored values are
-        /// null.
+        /// input. ProgramLogin returning 1, or its communication or timeout failure, is treated as
+        /// failure and surfaces its error text as a COMException. If Set_Appserver or ProgramLogin
+        /// was never called, the stored values are null.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            // ProgramLogin returns 0 on communication or timeout failures rather than throwing, so
-            // a failed reconnect still passes this check. The retry that follows then hits the
-            // channel again.
-            if (ProgramLogin(g_data_in, out g_data_out, out  g_Txterror) == 1)
+            // ProgramLogin returns 0 on communication or timeout failures rather than throwing, with
+            // p_data_out set to 0 instead of the server's array, so that failure is caught here too
+            // and no retry runs on the dead channel.
+            if (ProgramLogin(g_data_in, out g_data_out, out  g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -586,9 +586,10 @@ namespace Kactus.Bridge
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel without closing the previous one. The session-required contract
+            // The previous channel is aborted before it is replaced. The session-required contract
             // means server-side state, such as login or the selected company, belongs to the new
             // channel only after a fresh login.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKNmRhocoWCF>(valueA, valueB).Channel;
         }
         #endregion

@@ -83,7 +83,7 @@ namespace Kactus.Bridge.Tests
 
             object parameters = DBNull.Value;
             Assert.Equal(new object[] { "Empleados", "", new object[] { "" } }, Records(null, ref parameters, out recsOut));
-            Assert.Equal("", parameters);
+            Assert.Equal(new object[] { "" }, parameters);
             Assert.Equal(1, recsOut);
 
             parameters = 5;
@@ -92,7 +92,7 @@ namespace Kactus.Bridge.Tests
             parameters = new object[] { 1, "a" };
             Assert.Equal(new object[] { 1, "a" }, Records("select", ref parameters, out recsOut)[2]);
             Assert.Equal(2, recsOut);
-            Assert.Equal("", parameters);
+            Assert.Equal(new object[] { 1, "a" }, parameters);
         }
 
         [Fact]
