@@ -32,7 +32,7 @@ namespace Kactus.Bridge
         #region IAppServer Members
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object g_return_value;
+            object obj;
 
             try
             {
@@ -40,13 +40,13 @@ namespace Kactus.Bridge
                 // CommunicationException and TimeoutException. Only the communication path retries
                 // in AS_DataRequest, AS_GetProviderNames, AS_GetParams and AS_RowRequest. A
                 // failure inside the retry escapes uncaught by this method's handlers.
-                g_return_value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 // A null result is mapped to DBNull so COM callers receive a variant null rather
                 // than an empty reference.
-                if (g_return_value == null) return System.DBNull.Value;
+                if (obj == null) return System.DBNull.Value;
 
-                return g_return_value;
+                return obj;
             }
             catch (FaultException ex)
             {
@@ -55,20 +55,20 @@ namespace Kactus.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                g_return_value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (g_return_value == null) return System.DBNull.Value;
+                if (obj == null) return System.DBNull.Value;
 
-                return g_return_value;
+                return obj;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                g_return_value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (g_return_value == null) return System.DBNull.Value;
+                if (obj == null) return System.DBNull.Value;
 
-                return g_return_value;
+                return obj;
             }
             catch (Exception ex)
             {
@@ -343,9 +343,9 @@ namespace Kactus.Bridge
             }
             try
             {
-                object[] pDataOUTO;
-                int _Generic = com.Generic(_parameters, out pDataOUTO);
-                pDataOUT = pDataOUTO;
+                object[] _pDataOUT;
+                int _Generic = com.Generic(_parameters, out _pDataOUT);
+                pDataOUT = _pDataOUT;
                 return _Generic;
             }
             catch (FaultException ex)
@@ -429,9 +429,9 @@ namespace Kactus.Bridge
                 // The cast sits inside the try block, so a non-array argument is reported by the
                 // generic handler as a COMException carrying the exception type name.
                 object[] _pArrPrograma = (object[])pArrPrograma;
-                object[] _pDataOUT1;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT1);
-                pDataOUT = _pDataOUT1;
+                object[] _pDataOUT;
+                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                pDataOUT = _pDataOUT;
             }
             catch (FaultException ex)
             {
