@@ -291,10 +291,9 @@ namespace Kactus.Bridge
                 // Stored before the call so InicializaServer can replay this exact login after a
                 // reconnect. It is kept even when the login itself fails.
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
 
-                int _ProgramLogin = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int _ProgramLogin = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
 
                 return _ProgramLogin;
@@ -428,9 +427,8 @@ namespace Kactus.Bridge
             {
                 // The cast sits inside the try block, so a non-array argument is reported by the
                 // generic handler as a COMException carrying the exception type name.
-                object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException ex)
@@ -457,9 +455,7 @@ namespace Kactus.Bridge
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                int _GenerarRMT = com.GenerarRMT(_pDataIN);
-                return _GenerarRMT;
+                return com.GenerarRMT((object[])pDataIN);
 
             }
             catch (FaultException ex)
@@ -486,8 +482,7 @@ namespace Kactus.Bridge
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -511,21 +506,13 @@ namespace Kactus.Bridge
         #region IAppServerBridge Members
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] _pDataIN;
-            object[] _pDataOUT1;
+            object[] _pDataOUT;
             int _EjecutarSQL;
-            object[] _pDataIN2;
-            object[] _pDataOUT2;
-            int _EjecutarSQL2;
-            object[] _pDataIN3;
-            object[] _pDataOUT3;
-            int _EjecutarSQL3;
 
             try
             {
-                _pDataIN = (object[])pDataIN;
-                _EjecutarSQL = com.EjecutarSQL(_pDataIN, out _pDataOUT1, out  pStError);
-                pDataOUT = _pDataOUT1;
+                _EjecutarSQL = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out  pStError);
+                pDataOUT = _pDataOUT;
                 return _EjecutarSQL;
 
             }
@@ -538,21 +525,19 @@ namespace Kactus.Bridge
                 InicializaServer();
                 // The input is re-cast inside the retry. The original cast inside the try block
                 // would already have succeeded for the call to reach the server.
-                _pDataIN2 = (object[])pDataIN;
-                _EjecutarSQL2 = com.EjecutarSQL(_pDataIN2, out _pDataOUT2, out  pStError);
-                pDataOUT = _pDataOUT2;
+                _EjecutarSQL = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out  pStError);
+                pDataOUT = _pDataOUT;
 
-                return _EjecutarSQL2;
+                return _EjecutarSQL;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                _pDataIN3 = (object[])pDataIN;
-                _EjecutarSQL3 = com.EjecutarSQL(_pDataIN3, out _pDataOUT3, out  pStError);
-                pDataOUT = _pDataOUT3;
+                _EjecutarSQL = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out  pStError);
+                pDataOUT = _pDataOUT;
 
-                return _EjecutarSQL3;
+                return _EjecutarSQL;
             }
             catch (Exception ex)
             {
